@@ -42,6 +42,11 @@ namespace IXSALIA.Communication.FTDI.Example
             stream.Write(frame);
             byte[] reply = stream.Read(frame.Length);
             stream.Close();
+            if (reply.Length < frame.Length)
+            {
+                Console.WriteLine("Only {0} of {1} bytes came back through {2}.", reply.Length, frame.Length, devices[0].SerialNumber);
+                return 1;
+            }
 
             byte[] replyText = new byte[text.Length];
             Array.Copy(reply, replyText, text.Length);

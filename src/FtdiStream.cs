@@ -4,8 +4,8 @@ using FTD2XX_NET;
 namespace IXSALIA.Communication.FTDI
 {
     /// <summary>
-    /// Wraps one D2XX handle. Only reads, writes and purges check status. Open and the setup calls
-    /// ignore failures.
+    /// Wraps one D2XX handle. Every call checks status except the Timeout setter, which may run
+    /// before Open(), and Close.
     /// </summary>
     public class FtdiStream
     {
@@ -76,27 +76,27 @@ namespace IXSALIA.Communication.FTDI
         {
             // The port has to be opened first, because every later setup call acts on the open
             // handle.
-            ftdi.OpenBySerialNumber(device.SerialNumber);
-            ftdi.SetBaudRate(options.BaudRate);
-            ftdi.SetDataCharacteristics(options.DataBits, options.StopBits, options.Parity);
-            ftdi.SetFlowControl(FlowControl, Xon, Xoff);
-            ftdi.SetTimeouts((uint) timeout, (uint) timeout);
+            CheckError(ftdi.OpenBySerialNumber(device.SerialNumber));
+            CheckError(ftdi.SetBaudRate(options.BaudRate));
+            CheckError(ftdi.SetDataCharacteristics(options.DataBits, options.StopBits, options.Parity));
+            CheckError(ftdi.SetFlowControl(FlowControl, Xon, Xoff));
+            CheckError(ftdi.SetTimeouts((uint) timeout, (uint) timeout));
         }
 
         public void SetBitMode(byte mask, byte bitMode)
         {
-            ftdi.SetBitMode(mask, bitMode);
+            CheckError(ftdi.SetBitMode(mask, bitMode));
         }
 
         public void SetBaudRate(uint baudRate)
         {
-            ftdi.SetBaudRate(baudRate);
+            CheckError(ftdi.SetBaudRate(baudRate));
         }
 
         public uint GetRxBytesAvailable()
         {
             uint numBytesAvailable = 0;
-            ftdi.GetRxBytesAvailable(ref numBytesAvailable);
+            CheckError(ftdi.GetRxBytesAvailable(ref numBytesAvailable));
             return numBytesAvailable;
         }
 
@@ -106,21 +106,25 @@ namespace IXSALIA.Communication.FTDI
         }
 
         /// <summary>
-        /// The single-byte form relies on Read(int) and inherits the same zero fill on a timeout.
+        /// The single-byte form relies on Read(int) and throws a TimeoutException when no byte came.
         /// </summary>
         public byte Read()
         {
             byte[] data = Read(1);
+            if (data.Length == 0)
+            {
+                throw new TimeoutException("ftdi read timed out");
+            }
             return data[0];
         }
 
         public byte[] Read(int length)
         {
-            // Returns the full requested length even on a timeout. Bytes that never arrived stay
-            // zero, and the count actually read is discarded.
+            // On a timeout the array is cut to the bytes that actually arrived.
             byte[] data = new byte[length];
             uint nBytesRead = 0;
             CheckError(ftdi.Read(data, (uint)length, ref nBytesRead));
+            Array.Resize(ref data, (int) nBytesRead);
             return data;
         }
 
@@ -129,6 +133,7 @@ namespace IXSALIA.Communication.FTDI
             byte[] data = new byte[length];
             uint nBytesRead = 0;
             CheckError(ftdi.Read(data, length, ref nBytesRead));
+            Array.Resize(ref data, (int) nBytesRead);
             return data;
         }
 
@@ -142,9 +147,12 @@ namespace IXSALIA.Communication.FTDI
         public void Write(byte[] data)
         {
             uint nBytesWritten = 0;
-            // Success only means the driver accepted the call. The count actually written is not
-            // compared with data.Length.
+            // A write that times out before all of data went out throws, as no byte may be lost.
             CheckError(ftdi.Write(data, data.Length, ref nBytesWritten));
+            if (nBytesWritten != data.Length)
+            {
+                throw new TimeoutException("ftdi write timed out");
+            }
         }
 
         public void Flush()

@@ -66,6 +66,12 @@ namespace IXSALIA.Communication.FTDI.Tests
             stream.Flush();
             Assert.Equal(0u, stream.GetRxBytesAvailable());
 
+            // A read that times out short hands back only the bytes that came.
+            stream.Write((byte) 7);
+            Assert.Equal(new byte[] { 7 }, stream.Read(3));
+            Assert.Empty(stream.Read(2u));
+            Assert.Throws<TimeoutException>(() => stream.Read());
+
             stream.Close();
             Assert.False(stream.IsOpen);
         }
@@ -76,11 +82,13 @@ namespace IXSALIA.Communication.FTDI.Tests
             FtdiStream neverOpened = FtdiDeviceFinder.GetDevices(Products)[0].createStream(new FtdiStreamOptions());
             Exception error = Assert.Throws<Exception>(() => neverOpened.Read(1));
             Assert.Contains("ftdi error", error.Message);
+            Assert.Throws<Exception>(() => neverOpened.GetRxBytesAvailable());
 
             FtdiDevice missing = new FtdiDevice();
             missing.SerialNumber = "NOTATTACHED";
             FtdiStream stream = missing.createStream(new FtdiStreamOptions());
-            stream.Open();
+            error = Assert.Throws<Exception>(() => stream.Open());
+            Assert.Contains("DEVICE_NOT_FOUND", error.Message);
             error = Assert.Throws<Exception>(() => stream.Write(new byte[] { 1 }));
             Assert.Contains("ftdi error", error.Message);
         }
