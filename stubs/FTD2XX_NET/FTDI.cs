@@ -71,30 +71,30 @@ namespace FTD2XX_NET
             }
         }
 
-        public FT_STATUS GetNumberOfDevices(ref uint devcount)
+        public FT_STATUS GetNumberOfDevices(ref uint deviceCount)
         {
-            devcount = (uint) GetAttachedDevices().Count;
+            deviceCount = (uint) GetAttachedDevices().Count;
             return FT_STATUS.FT_OK;
         }
 
         /// <summary>
         /// Fills the slots of the caller's array, one node per attached unit, as far as it reaches.
         /// </summary>
-        public FT_STATUS GetDeviceList(FT_DEVICE_INFO_NODE[] devicelist)
+        public FT_STATUS GetDeviceList(FT_DEVICE_INFO_NODE[] deviceList)
         {
             List<FT_DEVICE_INFO_NODE> attached = GetAttachedDevices();
-            for (int i = 0; i < devicelist.Length && i < attached.Count; i++)
+            for (int i = 0; i < deviceList.Length && i < attached.Count; i++)
             {
-                devicelist[i] = attached[i];
+                deviceList[i] = attached[i];
             }
             return FT_STATUS.FT_OK;
         }
 
-        public FT_STATUS OpenBySerialNumber(string serialnumber)
+        public FT_STATUS OpenBySerialNumber(string serialNumber)
         {
             foreach (FT_DEVICE_INFO_NODE node in GetAttachedDevices())
             {
-                if (node.SerialNumber == serialnumber)
+                if (node.SerialNumber == serialNumber)
                 {
                     isOpen = true;
                     received.Clear();
@@ -107,36 +107,36 @@ namespace FTD2XX_NET
         /// <summary>
         /// The line settings below have no effect on a loopback, so they only need an open handle.
         /// </summary>
-        public FT_STATUS SetBaudRate(uint BaudRate)
+        public FT_STATUS SetBaudRate(uint baudRate)
         {
             return HandleStatus();
         }
 
-        public FT_STATUS SetDataCharacteristics(byte DataBits, byte StopBits, byte Parity)
+        public FT_STATUS SetDataCharacteristics(byte dataBits, byte stopBits, byte parity)
         {
             return HandleStatus();
         }
 
-        public FT_STATUS SetFlowControl(ushort FlowControl, byte Xon, byte Xoff)
+        public FT_STATUS SetFlowControl(ushort flowControl, byte xon, byte xoff)
         {
             return HandleStatus();
         }
 
-        public FT_STATUS SetTimeouts(uint ReadTimeout, uint WriteTimeout)
+        public FT_STATUS SetTimeouts(uint readTimeout, uint writeTimeout)
         {
             return HandleStatus();
         }
 
-        public FT_STATUS SetBitMode(byte Mask, byte BitMode)
+        public FT_STATUS SetBitMode(byte mask, byte bitMode)
         {
             return HandleStatus();
         }
 
-        public FT_STATUS GetRxBytesAvailable(ref uint RxQueue)
+        public FT_STATUS GetRxBytesAvailable(ref uint numBytesAvailable)
         {
             if (isOpen)
             {
-                RxQueue = (uint) received.Count;
+                numBytesAvailable = (uint) received.Count;
             }
             return HandleStatus();
         }
@@ -175,9 +175,9 @@ namespace FTD2XX_NET
         /// <summary>
         /// Writes go straight to the receive side, so only the RX flag has data to drop.
         /// </summary>
-        public FT_STATUS Purge(uint purgemask)
+        public FT_STATUS Purge(uint purgeMask)
         {
-            if (isOpen && (purgemask & FT_PURGE.FT_PURGE_RX) != 0)
+            if (isOpen && (purgeMask & FT_PURGE.FT_PURGE_RX) != 0)
             {
                 received.Clear();
             }
